@@ -24,7 +24,7 @@ namespace BannerDisplay.Client
 
         public override SidePanelUserControl GenerateUserControl()
         {
-            return new BannerDisplaySidePanelUserControl();
+            return new BannerDisplaySidePanelUserControlLive(this);
         }
 
         public override System.Guid Id
