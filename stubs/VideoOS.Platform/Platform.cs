@@ -270,9 +270,14 @@ namespace VideoOS.Platform
             var data = (MultiWindowCommandData) message.Data;
             if (data.MultiWindowCommand == "SetViewInWindow" && data.Window == null)
             {
-                MainWindow.ViewAndLayoutItem = FindView(_viewGroups, data.View.ObjectId) ?? MainWindow.ViewAndLayoutItem;
+                MainWindow.ViewAndLayoutItem = GetView(data.View) ?? MainWindow.ViewAndLayoutItem;
             }
             return null;
+        }
+
+        public ViewAndLayoutItem GetView(FQID view)
+        {
+            return FindView(_viewGroups, view.ObjectId);
         }
 
         private static ViewAndLayoutItem FindView(List<Item> items, Guid objectId)

@@ -618,6 +618,7 @@ namespace BannerDisplay.Client
                                                 if (e._ChatData.MessageSwitchInterval > 0)
                                                 {
                                                     DisposeInterval = e._ChatData.MessageSwitchInterval;
+                                                    tmrAddcnt.Interval = DisposeInterval;
                                                     AppSettingManager.SetApplicattionSettingActual("MessageSwitchInterval", e._ChatData.MessageSwitchInterval.ToString());
                                                 }
                                             }
@@ -628,6 +629,7 @@ namespace BannerDisplay.Client
                                                 if (e._ChatData.ScrollRefreshInterval > 0)
                                                 {
                                                     ScrollInterval = e._ChatData.ScrollRefreshInterval;
+                                                    tmrMove.Interval = ScrollInterval;
                                                     AppSettingManager.SetApplicattionSettingActual("ScrollRefreshInterval", e._ChatData.ScrollRefreshInterval.ToString());
                                                 }
                                             }
