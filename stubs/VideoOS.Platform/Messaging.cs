@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace VideoOS.Platform.Messaging
 {
@@ -83,7 +84,8 @@ namespace VideoOS.Platform.Messaging
 
     /// <summary>
     /// Receivers registered per message id. A receiver registered on a thread with a
-    /// SynchronizationContext gets posted messages through it, any other on a pool thread.
+    /// SynchronizationContext gets posted messages through it, any other on pool threads, one
+    /// message after another in the order posted.
     /// </summary>
     internal class MessageRouter
     {
@@ -92,6 +94,7 @@ namespace VideoOS.Platform.Messaging
             public MessageReceiver Receiver;
             public string MessageId;
             public SynchronizationContext Context;
+            public Task Last = Task.FromResult(0);
         }
 
         private readonly List<Registration> _registrations = new List<Registration>();
@@ -125,30 +128,25 @@ namespace VideoOS.Platform.Messaging
             {
                 receivers = _registrations.FindAll(r => r.MessageId == message.MessageId);
             }
-            foreach (Registration registration in receivers)
+            foreach (Registration r in receivers)
             {
-                Registration r = registration;
-                SendOrPostCallback call = state => Invoke(r.Receiver, message, destination, sender);
+                MessageReceiver receiver = r.Receiver;
+                Action call = () => Invoke(receiver, message, destination, sender);
                 if (send)
                 {
-                    call(null);
+                    call();
+                }
+                else if (r.Context != null)
+                {
+                    r.Context.Post(state => call(), null);
                 }
                 else
                 {
-                    Dispatch(r.Context, call);
+                    lock (r)
+                    {
+                        r.Last = r.Last.ContinueWith(previous => call());
+                    }
                 }
-            }
-        }
-
-        internal static void Dispatch(SynchronizationContext context, SendOrPostCallback call)
-        {
-            if (context != null)
-            {
-                context.Post(call, null);
-            }
-            else
-            {
-                ThreadPool.QueueUserWorkItem(state => call(null));
             }
         }
 
@@ -180,8 +178,9 @@ namespace VideoOS.Platform.Messaging
         public bool IsConnected { get; internal set; }
 
         /// <summary>
-        /// A handler added while the connection is up is told so once, through the same route as a
-        /// posted message. The connection never drops here, so nothing else raises it.
+        /// A handler added while the connection is up is told so once, after the server's answer
+        /// (100 ms here), through the same route as a posted message. The connection never drops
+        /// here, so nothing else raises it.
         /// </summary>
         public event EventHandler ConnectionStateChangedEvent
         {
@@ -189,7 +188,8 @@ namespace VideoOS.Platform.Messaging
             {
                 if (IsConnected)
                 {
-                    MessageRouter.Dispatch(SynchronizationContext.Current, state => value(this, EventArgs.Empty));
+                    SynchronizationContext context = SynchronizationContext.Current ?? new SynchronizationContext();
+                    Task.Delay(100).ContinueWith(delay => context.Post(state => value(this, EventArgs.Empty), null));
                 }
             }
             remove

@@ -169,6 +169,7 @@ namespace BannerDisplay.Client
             _themeChangedReceiver = null;
             // Unsubscribing is harmless even when ThisUserAllowed never subscribed the handler.
             Comms.MessageReceived -= ChatLineHandler;
+            CDisplay.DisplayChanged -= new EventHandler(DisplayChangedEvent);
             // The RemoveAll flag clears every control, but RemoveControls still only acts once
             // DisposeInterval has elapsed since LastDispose.
             RemoveControls(LefttoRight,true);
