@@ -27,12 +27,10 @@ namespace VideoOS.Platform.Client
 
     public abstract class ViewItemManager
     {
+        /// <summary>
+        /// Raised by the client when the view item's properties change; nothing changes them here.
+        /// </summary>
         public event EventHandler PropertyChangedEvent;
-
-        protected void OnPropertyChanged()
-        {
-            PropertyChangedEvent?.Invoke(this, EventArgs.Empty);
-        }
 
         public abstract ViewItemUserControl GenerateViewItemUserControl();
     }

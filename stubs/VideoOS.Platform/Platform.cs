@@ -11,17 +11,13 @@ namespace VideoOS.Platform
 {
     public enum EnvironmentType
     {
-        Service,
-        SmartClient,
-        Administration,
-        Standalone
+        Service
     }
 
     public enum FolderType
     {
         No,
-        UserDefined,
-        SystemDefined
+        UserDefined
     }
 
     public enum WorkSpaceState
