@@ -88,6 +88,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void WithoutAFeedLocationNothingStartsAndThePluginStillCloses()
+        {
+            WriteFeed(_feed, Tuple.Create("never", 8, ""));
+            StoreConfiguration(BannerDisplayDefinition.ES_BANNER_XML_FILE_LOCATION, "", BannerDisplayDefinition.ES_BANNER_LOCAL_TEMP_FOLDER, _folder);
+            Thread.Sleep(600);
+            Assert.Empty(_received);
+            // Dispose closes the plug-in, whose processor never started.
+        }
+
+        [Fact]
         public void AMissingOrUnreadableFeedSendsNothingAndPollingGoesOn()
         {
             Start("5");

@@ -80,20 +80,38 @@ namespace Program.Tests
             sender.Close();
         }
 
-        [Fact]
-        public void PastTheCapTheOldestItemShownWithoutACycleLimitIsDropped()
+        private void Receive(string entry, int hour, int cycles)
         {
             MethodInfo handler = _control.GetType().GetMethod("ChatLineHandler", BindingFlags.NonPublic | BindingFlags.Instance);
-            Action<string, int, int> receive = (entry, hour, cycles) => handler.Invoke(_control, new object[] {null, new MessageEventArgs(new ChatData
+            handler.Invoke(_control, new object[] {null, new MessageEventArgs(new ChatData
             {
                 Entry = entry, FGColour = "White", BGColour = "Blue", TextStyle = "DejaVu Sans", image = "", Username = "", Cycles = cycles, FeedLoopNumber = 1, MessageTime = Time(hour)
             })});
-            receive("limited, oldest", 8, 3);
-            receive("shown, older", 9, 0);
-            receive("shown, newer", 10, 0);
+        }
+
+        [Fact]
+        public void PastTheCapTheOldestItemShownWithoutACycleLimitIsDropped()
+        {
+            Receive("limited, oldest", 8, 3);
+            Receive("shown, older", 9, 0);
+            Receive("shown, newer", 10, 0);
             MessageList.ForEach(m => m.Displayed = 1);
-            receive("new", 11, 0);
+            Receive("new", 11, 0);
             Assert.Equal(new[] {"limited, oldest", "shown, newer", "new"}, MessageList.Select(m => m.Entry));
+        }
+
+        [Fact]
+        public void AnItemSentAgainUnchangedKeepsItsCycleCountAndNewTextStartsItAgain()
+        {
+            MethodInfo tick = _control.GetType().GetMethod("tmrAddcnt_Tick", BindingFlags.NonPublic | BindingFlags.Instance);
+            Receive("once", 8, 1);
+            tick.Invoke(_control, new object[] {null, EventArgs.Empty});
+            Assert.Equal(1, MessageList.Single().Displayed);
+
+            Receive("once", 8, 1);
+            Assert.Equal(1, MessageList.Single().Displayed);
+            Receive("once, edited", 8, 1);
+            Assert.Equal(0, MessageList.Single().Displayed);
         }
 
         [Fact]

@@ -680,9 +680,12 @@ namespace BannerDisplay.Client
                                     {
                                         if (e._ChatData.Username != null)
                                         {
-                                            // An update overwrites every field in place and resets
-                                            // Displayed to 0, so a message with a Cycles limit
-                                            // starts its count again.
+                                            // An update overwrites every field in place. Only new
+                                            // text resets Displayed to 0, so the edited message gets
+                                            // its full number of cycles again; an item sent again
+                                            // unchanged keeps its count.
+                                            if (LookupMessage.Entry != e._ChatData.Entry)
+                                                LookupMessage.Displayed = 0;
                                             LookupMessage.Entry = e._ChatData.Entry;
                                             LookupMessage.FGColour = e._ChatData.FGColour;
                                             LookupMessage.BGColour = e._ChatData.BGColour;
@@ -704,9 +707,6 @@ namespace BannerDisplay.Client
                                             LookupMessage.Cycles = e._ChatData.Cycles;
                                             LookupMessage.Source = e._ChatData.Source;
                                             LookupMessage.MessageTime = e._ChatData.MessageTime;
-                                            // Displayed is reset so the updated text gets its full
-                                            // number of cycles again.
-                                            LookupMessage.Displayed = 0;
                                             LookupMessage.Delete = false;
                                         }
                                     }

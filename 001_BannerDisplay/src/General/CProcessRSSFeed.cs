@@ -89,12 +89,13 @@ namespace BannerDisplay.General
 
         /// <summary>
         /// Stops the timer before closing the channel; a tick already running can still use Comms
-        /// after it is set to null.
+        /// after it is set to null. A processor that never started has no channel to close.
         /// </summary>
         public void Close()
          {
              ReadXMLTimer.Enabled = false;
-             Comms.Close();
+             if (Comms != null)
+                 Comms.Close();
              Comms = null;
              ReadXMLTimer.Dispose();
          }
