@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using BannerDisplay;
 using BannerDisplay.Background;
@@ -95,6 +96,17 @@ namespace Program.Tests
             Thread.Sleep(600);
             Assert.Empty(_received);
             // Dispose closes the plug-in, whose processor never started.
+        }
+
+        [Fact]
+        public void AFeedReadAgainReplacesTheRowsReadBefore()
+        {
+            var converter = new CConvertXML();
+            WriteFeed(_feed, Tuple.Create("old", 8, ""), Tuple.Create("kept", 9, ""));
+            Assert.True(converter.ProcessFile(_feed, _folder));
+            WriteFeed(_feed, Tuple.Create("kept", 9, ""));
+            Assert.True(converter.ProcessFile(_feed, _folder));
+            Assert.Equal("kept", converter.PDataSet.Tables[0].Rows.Cast<System.Data.DataRow>().Single()["BannerText"]);
         }
 
         [Fact]

@@ -114,6 +114,31 @@ namespace Program.Tests
             Assert.Equal(0, MessageList.Single().Displayed);
         }
 
+        private void Call(string method, params object[] arguments)
+        {
+            _control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_control, arguments);
+        }
+
+        [Fact]
+        public void ControlsScrolledOffTheBannerAreDisposedWithTheirImage()
+        {
+            Receive("gone", 8, 0);
+            ChatData item = MessageList.Single();
+            item.image = SerialiseAndDeserialise.ImageToBase64(new Bitmap(4, 4), System.Drawing.Imaging.ImageFormat.Png);
+            item.TextSize = 12;
+            item.speed = 5000;
+            Call("tmrAddcnt_Tick", null, EventArgs.Empty);
+            List<Control> shown = Field<List<Control>>(_control, "ControlList").ToList();
+            Image image = shown.OfType<PictureBox>().Single().Image;
+
+            Call("MoveAlong", true);
+            _control.GetType().GetField("LastDispose", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(_control, DateTime.MinValue);
+            Call("RemoveControls", true, false);
+            Assert.Empty(Field<List<Control>>(_control, "ControlList"));
+            Assert.All(shown, c => Assert.True(c.IsDisposed));
+            Assert.Throws<ArgumentException>(() => image.Width);
+        }
+
         [Fact]
         public void HidingTheBannerShowsACopyOfTheViewWithoutItsPaneAndShowingItShowsTheOriginal()
         {

@@ -850,9 +850,11 @@ namespace BannerDisplay.Client
                             {
                                 Control LastControl = ctl;
                                 
-                                // The control is removed from the panel but not disposed.
+                                // The control is removed from the panel and disposed, with the
+                                // font and image that were made for it.
                                 panelMain.Controls.Remove(LastControl);
                                 ControlList.Remove(LastControl);
+                                DisposeControl(LastControl);
                                 LastControl = null;
 
                                 // after removing a control, start the scan again to ensure that you do not get the 'Collection was modified' error.
@@ -867,6 +869,7 @@ namespace BannerDisplay.Client
                                 Control LastControl = ctl;
                                 panelMain.Controls.Remove(LastControl);
                                 ControlList.Remove(LastControl);
+                                DisposeControl(LastControl);
                                 LastControl = null;
 
                                 // after removing a control, start the scan again to ensure that you do not get the 'Collection was modified' error.
@@ -882,6 +885,23 @@ namespace BannerDisplay.Client
 
         }
 
+        /// <summary>
+        /// Disposes a removed message control; its label's font and its picture's image belong to
+        /// it alone.
+        /// </summary>
+        private static void DisposeControl(Control ctl)
+        {
+            PictureBox picture = ctl as PictureBox;
+            if (picture != null && picture.Image != null)
+            {
+                picture.Image.Dispose();
+            }
+            if (ctl is Label)
+            {
+                ctl.Font.Dispose();
+            }
+            ctl.Dispose();
+        }
 
         /// <summary>
         /// Method used when rezising the display on a trigger event.
@@ -1035,16 +1055,17 @@ namespace BannerDisplay.Client
                         ctl.Height = panelMain.Height;
                         continuetext = true;
                         findLabel = TitleName.Replace("Panel","");
-                        bgLocation = newcoord;
+                        // The strip's right edge, where its label ends.
+                        bgLocation = new Point(newcoord.X + ctl.Width, 0);
                         ctl.Location = new Point(newcoord.X, 0);
                     }
                     else
                     {
                         if((TitleName.Contains("Label"))&&(TitleName.Replace("Label","") == findLabel) && (continuetext != false))
                         {
-                            // The matching label is moved to the panel's left edge, overriding the
-                            // chained position.
-                            newcoord.X = bgLocation.X;
+                            // The matching label is moved to the panel's right end, overriding the
+                            // chained position, so its image follows on its left as when created.
+                            newcoord.X = bgLocation.X - ctl.Width;
                             continuetext = false;
                             ctl.Location = newcoord;
                         }

@@ -337,8 +337,9 @@ namespace BannerDisplay.General
                              try
                              {
                                  DateTime MessageTime;
-                                 // An item without a valid ItemTime is skipped: it is neither sent
-                                 // nor recorded, so it cannot be withdrawn later.
+                                 // An item without a valid ItemTime, or one that fails to send, is
+                                 // logged and skipped: it is not recorded, so it cannot be withdrawn
+                                 // later.
                                  MessageTime = Convert.ToDateTime(DR["ItemTime"]);
 
                                  // Counted before sending, so with FeedLoopNumber 3 the loop stops
@@ -354,7 +355,13 @@ namespace BannerDisplay.General
                                  //Keep a track of what was sent
                                  NewFeeds.Add(MessageTime);
                              }
-                             catch (Exception){ } //ignore last message
+                             catch (Exception Ex)
+                             {
+                                 EnvironmentManager.Instance.Log(false, "CProcessRSSFeed.GetNewFeeds.Item.Send", Ex.Message, null);
+                             }
+                             // The image is encoded into the message, so it is released here.
+                             if (LocalImage != null)
+                                 LocalImage.Dispose();
                          }
                          catch (Exception Ex)
                          {
@@ -416,7 +423,9 @@ namespace BannerDisplay.General
                  returnedImage = Image.FromFile(ImageFilePath);
                  if (returnedImage != null)
                  {
-                     //Return the returned Image
+                     //Return the returned Image, releasing the default image that is not used
+                     if (DefaultImage != null)
+                         DefaultImage.Dispose();
                      return returnedImage;
                  }
                  else
