@@ -27,9 +27,17 @@ namespace VideoOS.Mobile.Windows.Net45
 		public IRequest CreateRequest(string webAddress)
 		{
 			_wsClient = new ClientWebSocket();
-			// Blocks until the connection is made; a connect failure surfaces as an
-			// AggregateException to the caller.
-			_wsClient.ConnectAsync(new Uri(webAddress), CancellationToken.None).Wait();
+			// Blocks until the connection is made; a connect failure disposes the socket and
+			// surfaces as an AggregateException to the caller.
+			try
+			{
+				_wsClient.ConnectAsync(new Uri(webAddress), CancellationToken.None).Wait();
+			}
+			catch (Exception)
+			{
+				_wsClient.Dispose();
+				throw;
+			}
 			return this;
 		}
 		#endregion
@@ -57,8 +65,9 @@ namespace VideoOS.Mobile.Windows.Net45
 						_wsClient.Abort();
 					}
 				}
-				catch (Exception)
+				catch (Exception e)
 				{
+					Log.Log.Error("WsClient.GetResponse", e.Message);
 				}
 				finally
 				{

@@ -1,6 +1,8 @@
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Threading.Tasks;
 using VideoOS.Mobile.TCP;
 using VideoOS.Mobile.Windows.Net45.Network;
 using Xunit;
@@ -41,6 +43,28 @@ namespace Program.Tests
                 listener.Close();
                 Assert.ThrowsAny<System.Exception>(() => client.GetStringAsync(prefix + "c").Result);
             }
+        }
+
+        [Fact]
+        public void AnAcceptThatFailsWhileTheAsyncListenerRunsStartsTheNextOne()
+        {
+            string prefix = "http://127.0.0.1:" + FreePort() + "/";
+            IHttpListener listener = new HttpListenerAsyncFactory().CreateListener(new[] {prefix});
+            listener.OnNewHttpClient = context =>
+            {
+                context.Response.StatusCode = 204;
+                context.Response.Close();
+            };
+            var inner = (HttpListener) typeof(HttpListenerBase).GetField("_listener", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(listener);
+            inner.Start();
+            // Listening with no accept pending, the callback gets a result that EndGetContext refuses.
+            typeof(HttpListenerAsync).GetMethod("ListenerCallback", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(listener, new object[] {Task.Factory.StartNew(state => { }, inner)});
+            using (var client = new HttpClient {Timeout = System.TimeSpan.FromSeconds(10)})
+            {
+                Assert.Equal(HttpStatusCode.NoContent, client.GetAsync(prefix).Result.StatusCode);
+            }
+            listener.Stop();
+            listener.Close();
         }
     }
 }

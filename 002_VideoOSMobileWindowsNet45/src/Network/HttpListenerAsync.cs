@@ -30,10 +30,11 @@ namespace VideoOS.Mobile.Windows.Net45.Network
 
 		private void ListenerCallback(IAsyncResult result)
 		{
+			HttpListenerContext context = null;
 			try
 			{
 				var httpListener = (HttpListener) result.AsyncState;
-				HttpListenerContext context = httpListener.EndGetContext(result);
+				context = httpListener.EndGetContext(result);
 				// The next accept is started before the handler runs, so a slow handler does not
 				// block new clients. After Stop, EndGetContext throws and the chain ends.
 				if (httpListener.IsListening)
@@ -48,6 +49,19 @@ namespace VideoOS.Mobile.Windows.Net45.Network
 			catch (Exception e)
 			{
 				Log.Log.Error("HttpListenerAsync.ListenerCallback", e.Message);
+				// An accept that failed while the listener runs, such as for a client that went
+				// away, starts the next one, so the chain goes on.
+				if (context == null && _listener.IsListening)
+				{
+					try
+					{
+						_listener.BeginGetContext(ListenerCallback, _listener);
+					}
+					catch (Exception ex)
+					{
+						Log.Log.Error("HttpListenerAsync.ListenerCallback", ex.Message);
+					}
+				}
 			}
 
 		}
