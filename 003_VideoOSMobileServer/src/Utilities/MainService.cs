@@ -57,10 +57,12 @@ namespace VideoOS.Mobile.Server.Utilities
             {
                 if (!debugging)
                 {
-                    ServiceController imapSvr = new ServiceController(MainServiceName);
-                    if (imapSvr.CanStop)
+                    using (ServiceController imapSvr = new ServiceController(MainServiceName))
                     {
-                        imapSvr.Stop();
+                        if (imapSvr.CanStop)
+                        {
+                            imapSvr.Stop();
+                        }
                     }
                 }
                 else
