@@ -62,7 +62,7 @@ namespace BannerDisplay.General
                         EnvironmentManager.Instance.Log(false, "CConvertXML.MakeCopy", "Could not Copy XML File", null);
                         EnvironmentManager.Instance.Log(false, "CConvertXML.MakeCopy",
                                                         "Source:" + FilePath + " Dest:" + dest, null);
-                        EnvironmentManager.Instance.Log(false, "CConvertXML.MakeCopy", "Does This User Have Permission to this Folder: " + HasWritePermissionOnDir(Path.GetDirectoryName(FilePath)),null);
+                        EnvironmentManager.Instance.Log(false, "CConvertXML.MakeCopy", "Does This User Have Permission to this Folder: " + HasWritePermissionOnDir(FilePath),null);
                         // When the source is missing the source path itself is returned, so the
                         // later load logs not found.
                         return FilePath;
