@@ -80,13 +80,17 @@ namespace Program.Tests
             sender.Close();
         }
 
+        private void Call(string method, params object[] arguments)
+        {
+            _control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_control, arguments);
+        }
+
         private void Receive(string entry, int hour, int cycles)
         {
-            MethodInfo handler = _control.GetType().GetMethod("ChatLineHandler", BindingFlags.NonPublic | BindingFlags.Instance);
-            handler.Invoke(_control, new object[] {null, new MessageEventArgs(new ChatData
+            Call("ChatLineHandler", null, new MessageEventArgs(new ChatData
             {
                 Entry = entry, FGColour = "White", BGColour = "Blue", TextStyle = "DejaVu Sans", image = "", Username = "", Cycles = cycles, FeedLoopNumber = 1, MessageTime = Time(hour)
-            })});
+            }));
         }
 
         [Fact]
@@ -103,20 +107,14 @@ namespace Program.Tests
         [Fact]
         public void AnItemSentAgainUnchangedKeepsItsCycleCountAndNewTextStartsItAgain()
         {
-            MethodInfo tick = _control.GetType().GetMethod("tmrAddcnt_Tick", BindingFlags.NonPublic | BindingFlags.Instance);
             Receive("once", 8, 1);
-            tick.Invoke(_control, new object[] {null, EventArgs.Empty});
+            Call("tmrAddcnt_Tick", null, EventArgs.Empty);
             Assert.Equal(1, MessageList.Single().Displayed);
 
             Receive("once", 8, 1);
             Assert.Equal(1, MessageList.Single().Displayed);
             Receive("once, edited", 8, 1);
             Assert.Equal(0, MessageList.Single().Displayed);
-        }
-
-        private void Call(string method, params object[] arguments)
-        {
-            _control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_control, arguments);
         }
 
         [Fact]
