@@ -10,7 +10,7 @@ namespace BannerDisplay.Client
     public partial class BannerDisplaySidePanelUserControlLive : SidePanelUserControl
     {
         private BannerDisplaySidePanelPluginLive _parent;
-        private object _objAppUp;
+        private object _bannerStateResponseReceiver;
         /// <summary>
         /// Volatile because these flags are written on the UI or message thread and read by the
         /// background request loop.
@@ -53,7 +53,7 @@ namespace BannerDisplay.Client
             // Setting Checked here fires CheckedChanged when the value differs from the designer
             // default of true, which stores and broadcasts the state.
             chkDisplay.Checked = GetInitialDisplayState();
-            _objAppUp = EnvironmentManager.Instance.RegisterReceiver(BannerStateResponseHandler, new MessageIdFilter(BannerDisplayDefinition.MessageIdBannerStateResponse));
+            _bannerStateResponseReceiver = EnvironmentManager.Instance.RegisterReceiver(BannerStateResponseHandler, new MessageIdFilter(BannerDisplayDefinition.MessageIdBannerStateResponse));
             // Runs the request loop on a thread-pool thread so the 2 second sleeps do not block
             // the UI.
             new RequestBannerStateDelegate(RequestBannerState).BeginInvoke(null, null);
@@ -108,8 +108,8 @@ namespace BannerDisplay.Client
         {
             // Stops the background request loop at its next check.
             _bClose = true;
-            if (_objAppUp != null) {
-                EnvironmentManager.Instance.UnRegisterReceiver(_objAppUp);
+            if (_bannerStateResponseReceiver != null) {
+                EnvironmentManager.Instance.UnRegisterReceiver(_bannerStateResponseReceiver);
             }
         }
 

@@ -22,13 +22,13 @@ namespace BannerDisplay.General
         public event EventHandler<MessageEventArgs> MessageReceived;
         public event EventHandler UserAdded;
         //local members
-        private Object _obj1;
+        private Object _whoAreOnlineResponseFilter;
         /// <summary>
         /// Each registration handle is kept so Close can unregister exactly the filters added here.
         /// </summary>
-        private Object _obj2;
-        private Object _obj3;
-        private Object _obj4;
+        private Object _newEndPointFilter;
+        private Object _endPointTableChangedFilter;
+        private Object _chatLineFilter;
         /// <summary>
         /// Replaced wholesale by each who-are-online response; may be null if a response carried no
         /// collection.
@@ -42,7 +42,7 @@ namespace BannerDisplay.General
         /// Part after the first backslash of the login name; stays empty when the name has no
         /// backslash, so it then matches only items with an empty user name.
         /// </summary>
-        private string _myName2 = "";
+        private string _myShortName = "";
 
         // List that will hold any connected users
         public List<string> ConnectedClientList = new List<string>();
@@ -67,13 +67,13 @@ namespace BannerDisplay.General
                 _messageCommunication.ConnectionStateChangedEvent += new EventHandler(this._messageCommunication_ConnectionStateChangedEvent);
                 
                 //Establish a comms object with the below response handlers for the various messages
-                _obj1 = _messageCommunication.RegisterCommunicationFilter(WhoAreOnlineResponseHandler, new CommunicationIdFilter(MessageCommunication.WhoAreOnlineResponse));
+                _whoAreOnlineResponseFilter = _messageCommunication.RegisterCommunicationFilter(WhoAreOnlineResponseHandler, new CommunicationIdFilter(MessageCommunication.WhoAreOnlineResponse));
                 // A single new endpoint is added to the user list without a full refresh.
-                _obj2 = _messageCommunication.RegisterCommunicationFilter(NewEndPointHandler, new CommunicationIdFilter(MessageCommunication.NewEndPointIndication));
+                _newEndPointFilter = _messageCommunication.RegisterCommunicationFilter(NewEndPointHandler, new CommunicationIdFilter(MessageCommunication.NewEndPointIndication));
                 // On a table change the whole user list is rebuilt from a fresh who-are-online
                 // request.
-                _obj3 = _messageCommunication.RegisterCommunicationFilter(EndPointTableChangedHandler, new CommunicationIdFilter(MessageCommunication.EndPointTableChangedIndication));
-                _obj4 = _messageCommunication.RegisterCommunicationFilter(ChatLineHandler, new CommunicationIdFilter(Communications.MessageIdChatLine));
+                _endPointTableChangedFilter = _messageCommunication.RegisterCommunicationFilter(EndPointTableChangedHandler, new CommunicationIdFilter(MessageCommunication.EndPointTableChangedIndication));
+                _chatLineFilter = _messageCommunication.RegisterCommunicationFilter(ChatLineHandler, new CommunicationIdFilter(Communications.MessageIdChatLine));
 
                 // The user name is read once here; a later login change is not picked up by this
                 // instance.
@@ -84,7 +84,7 @@ namespace BannerDisplay.General
                 // way reach this user.
                 if (_myName.Contains("\\"))
                 {
-                    _myName2 = _myName.Split('\\')[1];
+                    _myShortName = _myName.Split('\\')[1];
                 }
             }
             catch (Exception ex)
@@ -101,12 +101,12 @@ namespace BannerDisplay.General
         {
             //Un register the communications filters
             _messageCommunication.ConnectionStateChangedEvent -= new EventHandler(this._messageCommunication_ConnectionStateChangedEvent);
-            _messageCommunication.UnRegisterCommunicationFilter(_obj1);
-            _messageCommunication.UnRegisterCommunicationFilter(_obj2);
-            _messageCommunication.UnRegisterCommunicationFilter(_obj3);
-            _messageCommunication.UnRegisterCommunicationFilter(_obj4);
-            _obj4 = null;
-            _obj1 = _obj2 = _obj3 = null;
+            _messageCommunication.UnRegisterCommunicationFilter(_whoAreOnlineResponseFilter);
+            _messageCommunication.UnRegisterCommunicationFilter(_newEndPointFilter);
+            _messageCommunication.UnRegisterCommunicationFilter(_endPointTableChangedFilter);
+            _messageCommunication.UnRegisterCommunicationFilter(_chatLineFilter);
+            _chatLineFilter = null;
+            _whoAreOnlineResponseFilter = _newEndPointFilter = _endPointTableChangedFilter = null;
         }
 
         #region Messages
@@ -154,7 +154,7 @@ namespace BannerDisplay.General
             {
                 // Compared with the short name first; an empty short name never equals a non-empty
                 // item user name, so this branch cannot fire wrongly for unqualified logins.
-                if ((ChatInfo.Username == _myName2) || (ChatInfo.Username == _myName))
+                if ((ChatInfo.Username == _myShortName) || (ChatInfo.Username == _myName))
                 {
                     OnMessageReceived(new MessageEventArgs(ChatInfo));
                 }
