@@ -160,7 +160,7 @@ namespace Program.Tests
         [Fact]
         public void TheCopysGridFollowsTheOtherPanesAndNoneIsMadeWhereTheyFormNoGrid()
         {
-            MethodInfo grid = _control.GetType().GetMethod("NEwView", BindingFlags.NonPublic | BindingFlags.Static);
+            MethodInfo grid = _control.GetType().GetMethod("NewViewLayout", BindingFlags.NonPublic | BindingFlags.Static);
             Rectangle banner = new Rectangle(0, 900, 1000, 100);
             var row = new[] {new Rectangle(0, 0, 333, 900), new Rectangle(333, 0, 333, 900), new Rectangle(666, 0, 334, 900), banner};
             Assert.Equal(new[] {new Rectangle(0, 0, 333, 999), new Rectangle(333, 0, 333, 999), new Rectangle(666, 0, 333, 999)}, (Rectangle[]) grid.Invoke(null, new object[] {row}));

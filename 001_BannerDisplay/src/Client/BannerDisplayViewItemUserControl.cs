@@ -124,8 +124,8 @@ namespace BannerDisplay.Client
         long LabelNo;
 
         // The view items used to switch between the banner and the banner-free views.
-        ConfigItem _VGitem;
-        ConfigItem _groupItem;
+        ConfigItem _viewGroupItem;
+        ConfigItem _viewFolderItem;
         ViewAndLayoutItem _viewAndLayoutItem;
         /// <summary>
         /// The view this control currently sits in. It is set in Init and refreshed on every
@@ -328,7 +328,7 @@ namespace BannerDisplay.Client
                 {
                     // With nothing on screen, the new message starts with its right edge at X = 0,
                     // fully off the left edge, and scrolls in.
-                    Y_Coord = panelMain.Height / 2; ;
+                    Y_Coord = panelMain.Height / 2;
                     X_Coord = 0;
                 }
 
@@ -736,7 +736,7 @@ namespace BannerDisplay.Client
                 // This placeholder is never in the list. If no candidate is found, Remove on it
                 // does nothing.
                 ChatData itemToDelete =new ChatData();
-                int Numberofitemsnotdisplayed = 0;
+                int NumberOfItemsDisplayed = 0;
                 DateTime SmallestMessageTime = DateTime.Now.AddDays(1);
                 // Only messages already shown at least once with Cycles == 0 (unlimited) are
                 // candidates. The oldest MessageTime among them is chosen, and among equal times
@@ -747,7 +747,7 @@ namespace BannerDisplay.Client
                     // count only those messages which have been displayed and loop without a count setting.
                     if ((item.Displayed >= 1) && (item.Cycles == 0))
                     {
-                        Numberofitemsnotdisplayed++;
+                        NumberOfItemsDisplayed++;
                         // only set the item to delete it if its smaller than another value.
                         if(item.MessageTime< SmallestMessageTime)
                         {
@@ -759,7 +759,7 @@ namespace BannerDisplay.Client
                 }
 
                 // remove the least recently displayed item.
-                if (Numberofitemsnotdisplayed > MaxNoMessages)
+                if (NumberOfItemsDisplayed > MaxNoMessages)
                 {
                     MessageList.Remove(itemToDelete);
                 }
@@ -795,7 +795,7 @@ namespace BannerDisplay.Client
                     {
                         // A missing or undecodable image leaves BannerImage null.
                         // CreateControlsLeftToRight then falls back to a 1x1 picture box.
-                        BannerImage = (Image)SerialiseAndDeserialise.Base64ToImage(_ChatData.image);
+                        BannerImage = SerialiseAndDeserialise.Base64ToImage(_ChatData.image);
                     }
                     catch (Exception)
                     {
@@ -848,14 +848,11 @@ namespace BannerDisplay.Client
                             // pixels past the right edge of the panel.
                             if ((coord.X > this.panelMain.Width + 1000) || (RemoveAll))
                             {
-                                Control LastControl = ctl;
-                                
                                 // The control is removed from the panel and disposed, with the
                                 // font and image that were made for it.
-                                panelMain.Controls.Remove(LastControl);
-                                ControlList.Remove(LastControl);
-                                DisposeControl(LastControl);
-                                LastControl = null;
+                                panelMain.Controls.Remove(ctl);
+                                ControlList.Remove(ctl);
+                                DisposeControl(ctl);
 
                                 // after removing a control, start the scan again to ensure that you do not get the 'Collection was modified' error.
                                 removedControl = true;
@@ -866,11 +863,9 @@ namespace BannerDisplay.Client
                         {
                             if ((ctl.Location.X + ctl.Width < -1000) || (RemoveAll))
                             {
-                                Control LastControl = ctl;
-                                panelMain.Controls.Remove(LastControl);
-                                ControlList.Remove(LastControl);
-                                DisposeControl(LastControl);
-                                LastControl = null;
+                                panelMain.Controls.Remove(ctl);
+                                ControlList.Remove(ctl);
+                                DisposeControl(ctl);
 
                                 // after removing a control, start the scan again to ensure that you do not get the 'Collection was modified' error.
                                 removedControl = true;
@@ -933,7 +928,6 @@ namespace BannerDisplay.Client
                         {
                             int OldHeight = ctl.Height;
                             int NewHeight = panelMain.Height;
-                            int Width = ctl.Width;
 
                             if ((OldHeight > 0) && (NewHeight > 0))
                             {
@@ -956,17 +950,17 @@ namespace BannerDisplay.Client
                         Point coord = ctl.Location;
                         if (coord.X - lastXcoord > 100)
                         {
-                            newcoord = new Point(coord.X, Convert.ToInt32(panelMain.Height / 2 - (ctl.Height / 2)));
+                            newcoord = new Point(coord.X, panelMain.Height / 2 - (ctl.Height / 2));
                         }
                         else
                         {
-                            newcoord = new Point(lastXcoord, Convert.ToInt32(panelMain.Height / 2 - (ctl.Height / 2)));
+                            newcoord = new Point(lastXcoord, panelMain.Height / 2 - (ctl.Height / 2));
                         }
                     }
                     else
                     {
                         Point coord = ctl.Location;
-                        newcoord = new Point(coord.X, Convert.ToInt32(panelMain.Height / 2 - (ctl.Height / 2)));
+                        newcoord = new Point(coord.X, panelMain.Height / 2 - (ctl.Height / 2));
                     }
 
                     // move the item to the correct place.
@@ -1023,7 +1017,6 @@ namespace BannerDisplay.Client
                     {
                         int OldHeight = ctl.Height;
                         int NewHeight = panelMain.Height;
-                        int Width = ctl.Width;
                         
                         if ((OldHeight > 0) && (NewHeight > 0))
                         {
@@ -1041,11 +1034,11 @@ namespace BannerDisplay.Client
                     if (lastXcoord == 0)
                     {
                         Point coord = ctl.Location;
-                        newcoord = new Point(coord.X, Convert.ToInt32(panelMain.Height / 2 - (ctl.Height / 2)));
+                        newcoord = new Point(coord.X, panelMain.Height / 2 - (ctl.Height / 2));
                     }
                     else
                     {
-                        newcoord = new Point(lastXcoord - ctl.Width, Convert.ToInt32(panelMain.Height / 2 - (ctl.Height / 2)));
+                        newcoord = new Point(lastXcoord - ctl.Width, panelMain.Height / 2 - (ctl.Height / 2));
                     }
 
                     // move the item to the correct place.
@@ -1306,8 +1299,8 @@ namespace BannerDisplay.Client
         {
             try
             {
-                string NBViewName = "Temp_NB_Group";
-                string NBAView = "NB_Item";
+                string NBGroupName = "Temp_NB_Group";
+                string NBFolderName = "NB_Item";
 
                 // create the name of the banner-free copy of the current view.
                 string NewviewName = viewLayout.Name.Replace("_NB", "") + "_NB";
@@ -1318,45 +1311,45 @@ namespace BannerDisplay.Client
                 // get all the view items
                 List<Item> FullList = ClientControl.Instance.GetViewGroupItems();
                 
-                bool itemExists = false;
-                bool viewExists= false;
+                bool groupExists = false;
+                bool folderExists= false;
 
-                // The existing temporary group and its folder are reused. _VGitem is cleared when
-                // both exist, so PropertiesModified later runs only when something was added to
-                // the group.
+                // The existing temporary group and its folder are reused. _viewGroupItem is cleared
+                // when both exist, so PropertiesModified later runs only when something was added
+                // to the group.
                 foreach (Item item in FullList)
                 {
-                    if (item.Name == NBViewName)
+                    if (item.Name == NBGroupName)
                     {
-                        _VGitem = item as ConfigItem;
-                        foreach (Item _chitem in _VGitem.GetChildren())
+                        _viewGroupItem = item as ConfigItem;
+                        foreach (Item _chitem in _viewGroupItem.GetChildren())
                         {
-                            if (_chitem.Name == NBAView)
+                            if (_chitem.Name == NBFolderName)
                             {
-                                viewExists = true;
-                                _groupItem = _chitem as ConfigItem;
-                                _VGitem = null;
+                                folderExists = true;
+                                _viewFolderItem = _chitem as ConfigItem;
+                                _viewGroupItem = null;
                                 break;
                             }
                         }
-                        itemExists = true;
+                        groupExists = true;
                         break;
                     }
                 }
                 // When the group is missing, both it and its folder are created. When only the
                 // folder is missing, the folder alone is added.
-                if (!itemExists)
+                if (!groupExists)
                 {
-                    _VGitem = (ConfigItem)ClientControl.Instance.CreateTemporaryGroupItem(NBViewName);
-                    _groupItem = _VGitem.AddChild(NBAView, Kind.View, FolderType.UserDefined);
+                    _viewGroupItem = (ConfigItem)ClientControl.Instance.CreateTemporaryGroupItem(NBGroupName);
+                    _viewFolderItem = _viewGroupItem.AddChild(NBFolderName, Kind.View, FolderType.UserDefined);
                 }
-                else if (!viewExists)
+                else if (!folderExists)
                 {
-                    _groupItem = _VGitem.AddChild(NBAView, Kind.View, FolderType.UserDefined);
+                    _viewFolderItem = _viewGroupItem.AddChild(NBFolderName, Kind.View, FolderType.UserDefined);
                 }
 
                 // If a copy with this name already exists it is selected and nothing new is built.
-                foreach (Item _chitem in _groupItem.GetChildren())
+                foreach (Item _chitem in _viewFolderItem.GetChildren())
                 {
                     if (NewviewName == _chitem.Name)
                     {
@@ -1371,22 +1364,19 @@ namespace BannerDisplay.Client
                 System.Drawing.Rectangle[] PrevView = viewLayout.Layout;
                 // The banner is taken to be the last pane in the layout. Only the panes before it
                 // are copied.
-                Rectangle BannerRightSide = PrevView[PrevView.Length - 1];
-                int BannerXCoord = BannerRightSide.Location.Y; // the real coordinate, will always be in vertical orientation.
-                int Bannerheight = BannerRightSide.Height;
                 int cntViewItem = PrevView.Length - 1;
 
 
                 // A null result means the layout could not be rebuilt as a grid, and no view is
                 // created.
-                System.Drawing.Rectangle[] NewView = NEwView(PrevView);
+                System.Drawing.Rectangle[] NewView = NewViewLayout(PrevView);
 
                 if (NewView == null)
                     return;
 
                 
 
-                _viewAndLayoutItem = _groupItem.AddChild(NewviewName, Kind.View, FolderType.No) as ViewAndLayoutItem; // create new item in new tree location
+                _viewAndLayoutItem = _viewFolderItem.AddChild(NewviewName, Kind.View, FolderType.No) as ViewAndLayoutItem; // create new item in new tree location
 
                 _viewAndLayoutItem.Icon = Properties.Resources.BannerIcon;
 
@@ -1406,9 +1396,9 @@ namespace BannerDisplay.Client
                 _viewAndLayoutItem.Save();
 
                 // The group is only notified when this call created or extended it.
-                if (_VGitem != null)
+                if (_viewGroupItem != null)
                 {
-                    _VGitem.PropertiesModified();
+                    _viewGroupItem.PropertiesModified();
                 }
 
                 // set the current selected view to the same as the view just created.
@@ -1427,7 +1417,7 @@ namespace BannerDisplay.Client
         /// example, 4 panes plus a banner in a 2x2 grid give two of each, so cells are 499 by 499
         /// at 0 and 499.
         /// </summary>
-        static System.Drawing.Rectangle[] NEwView(System.Drawing.Rectangle[] PrevView)
+        static System.Drawing.Rectangle[] NewViewLayout(System.Drawing.Rectangle[] PrevView)
         {
             try
             {
@@ -1435,45 +1425,39 @@ namespace BannerDisplay.Client
                 // for an NXN view, get the biggest X and the biggest Y. (NXN)
 
 
-                int BannerYCoord = 0;
-                int BannerXCoord = 0;
+                int columns = 0;
+                int rows = 0;
                 int cntViewItem = PrevView.Length - 1;
                 // The last rectangle, the banner, is excluded from the counts.
                 for (int cnt = 0; cnt < cntViewItem; cnt++)
                 {
                     if (PrevView[cnt].Y == 0)
                     {
-                        BannerYCoord++;
+                        columns++;
                     }
                     if (PrevView[cnt].X == 0)
                     {
-                        BannerXCoord++;
+                        rows++;
                     }
                 }
 
-                int indexofitems = PrevView.Length - 1;
                 int Wscreen = 999; // or default, when the view is larger.
                 int Hscreen = 999; // or default when the view is larger.
 
-                int Wone = 0;
-                int H_one = 0;
-                int x_cells = BannerYCoord;
-                int y_cells = BannerXCoord;
-
                 // If either count is 0, decimal.Divide throws DivideByZeroException. The catch
                 // then shows a dialog and returns null.
-                Wone = (int)decimal.Divide(Wscreen, y_cells);
-                H_one = (int)decimal.Divide(Hscreen, x_cells);
+                int cellHeight = (int)decimal.Divide(Hscreen, rows);
+                int cellWidth = (int)decimal.Divide(Wscreen, columns);
                 // calculate the new view size.
-                System.Drawing.Rectangle[] NewView = new Rectangle[indexofitems];
+                System.Drawing.Rectangle[] NewView = new Rectangle[cntViewItem];
                 int NewViewcounter = 0;
-                for (int x = 0; x < y_cells; ++x)
+                for (int row = 0; row < rows; ++row)
                 {
-                    for (int y = 0; y < x_cells; ++y)
+                    for (int column = 0; column < columns; ++column)
                     {
                         // The Rectangle arguments are X, Y, Width, Height. The inner index steps X
-                        // by H_one and the outer steps Y by Wone.
-                        NewView[NewViewcounter] = new Rectangle(y * H_one, x * Wone, H_one, Wone);
+                        // by cellWidth and the outer steps Y by cellHeight.
+                        NewView[NewViewcounter] = new Rectangle(column * cellWidth, row * cellHeight, cellWidth, cellHeight);
                         NewViewcounter++;
                     }
                 }
