@@ -103,9 +103,7 @@ namespace BannerDisplay.Background
         {
             get
             {
-                EnvironmentType enviromentType = EnvironmentType.Service;
-
-                return new List<EnvironmentType>() { enviromentType };
+                return new List<EnvironmentType>() { EnvironmentType.Service };
             }
         }
 

@@ -37,9 +37,7 @@ namespace BannerDisplay.Client
 
         public override Image Icon
         {
-            // The tree node image is cast to Image; this fails at runtime if TreeNodeImage holds
-            // another type.
-            get { return (Image)BannerDisplayDefinition.TreeNodeImage; }
+            get { return BannerDisplayDefinition.TreeNodeImage; }
         }
 
         public override string Name

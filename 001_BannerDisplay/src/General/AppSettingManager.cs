@@ -46,7 +46,7 @@ namespace BannerDisplay.General
             }
 
             // With no application-scoped settings the storage file is neither created nor updated.
-            if (asSettings.Count == 0) { return; }; // No setting application settings, no point in carry on.
+            if (asSettings.Count == 0) { return; } // No setting application settings, no point in carry on.
 
             // Prepare the Isolated storage and file to hold our Application Settings
             //Check if the XML file exist then check if we need to update with possible new settings
@@ -72,7 +72,7 @@ namespace BannerDisplay.General
                 // SingleOrDefault throws if the file holds two entries with the same name. The
                 // name is placed inside the XPath unescaped, so a name containing an apostrophe
                 // breaks the query.
-                var e = xdocAppSettingsCurrent.XPathSelectElements("settings/setting[@name='" + asPersist.PName + "']").Select(n => n).SingleOrDefault();
+                var e = xdocAppSettingsCurrent.XPathSelectElements("settings/setting[@name='" + asPersist.PName + "']").SingleOrDefault();
                 if (e == null)
                 {
                     var p = new XElement("setting",
@@ -83,7 +83,7 @@ namespace BannerDisplay.General
                     );
                     // Assumes the single settings root created above; a missing root would make
                     // this null.
-                    var settings = xdocAppSettingsCurrent.XPathSelectElements("settings").Select(n => n).SingleOrDefault();
+                    var settings = xdocAppSettingsCurrent.XPathSelectElements("settings").SingleOrDefault();
                     settings.Add(p);
                 }
                 else //Reset default, not actual, in case we change the declared setting in the code
@@ -91,7 +91,7 @@ namespace BannerDisplay.General
                     // A stored default differing from the declared one resets both default and
                     // actual, discarding the user's value; a matching default leaves actual
                     // untouched.
-                    var def = e.XPathSelectElements("default").Select(n => n).SingleOrDefault();
+                    var def = e.XPathSelectElements("default").SingleOrDefault();
                     if (def != null)
                     {
                         if (def.Value != asPersist.DefaultValue.ToString()) //If we changed the declared deafult
@@ -99,7 +99,7 @@ namespace BannerDisplay.General
                             //Reset persited default setting to the new declared default
                             def.Value = asPersist.DefaultValue.ToString();
                             //Also Reset persited actual to the new declared default
-                            var act = e.XPathSelectElements("actual").Select(n => n).Single();
+                            var act = e.XPathSelectElements("actual").Single();
                             act.Value = asPersist.DefaultValue.ToString();
                         }
                     }
@@ -114,15 +114,13 @@ namespace BannerDisplay.General
         /// </summary>
         public static string GetApplicationSettingActual(string name) {
             string xpath = string.Format("settings/setting[@name='{0}']/actual", name);
-            var s = GetApplicationSetting(xpath);
-            return s;
+            return GetApplicationSetting(xpath);
         }
 
         public static string GetApplicationSettingDefault(string name) {
             //First get the settings in the isolated storage that has the defaults
             string xpath = string.Format("settings/setting[@name='{0}']/default", name);
-            var s = GetApplicationSetting(xpath);
-            return s;
+            return GetApplicationSetting(xpath);
         }
 
         private static string GetApplicationSetting(string xpath) {
@@ -139,7 +137,7 @@ namespace BannerDisplay.General
             }
 
             //if all goes well we will get the setting from the isolated storage XML            
-            var e = xdocBannerSettings.XPathSelectElements(xpath).Select(n => n).Single();
+            var e = xdocBannerSettings.XPathSelectElements(xpath).Single();
             return e.Value;
         }
 
@@ -151,7 +149,7 @@ namespace BannerDisplay.General
             // Set the Persisted actual value for application Setting            
             var s = GetXmlFileFromIsolateStorage(APPSTORAGEFILE);
             string xpath = string.Format("settings/setting[@name='{0}']/actual", appSettingName);
-            var actSetting = s.XPathSelectElements(xpath).Select(n => n).Single();
+            var actSetting = s.XPathSelectElements(xpath).Single();
             actSetting.Value = value;
             SaveXmlFileInStorage(APPSTORAGEFILE, s, FileMode.Truncate);
         }
@@ -163,9 +161,9 @@ namespace BannerDisplay.General
             // Uses the current Settings value, not the recorded DefaultValue, as the new default
             // and actual.
             var appSetting = Settings.Default[appSettingName].ToString();
-            var defSetting = s.XPathSelectElements(xpath).Select(n => n).Single();
+            var defSetting = s.XPathSelectElements(xpath).Single();
             xpath = string.Format("settings/setting[@name='{0}']/actual", appSettingName);
-            var actSetting = s.XPathSelectElements(xpath).Select(n => n).Single();
+            var actSetting = s.XPathSelectElements(xpath).Single();
             defSetting.Value = appSetting;
             actSetting.Value = appSetting;
             SaveXmlFileInStorage(APPSTORAGEFILE, s, FileMode.Truncate);

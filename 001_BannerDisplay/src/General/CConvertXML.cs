@@ -124,11 +124,11 @@ namespace BannerDisplay.General
         {
             try
             {
-                if (File.Exists(@FilePath))
+                if (File.Exists(FilePath))
                 {
                     //read file into a new DataSet, so a second call replaces the rows of the first
                     DsXML = new DataSet();
-                    DsXML.ReadXml(@FilePath);
+                    DsXML.ReadXml(FilePath);
                 }
                 else
                 {

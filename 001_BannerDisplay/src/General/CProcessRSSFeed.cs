@@ -141,16 +141,13 @@ namespace BannerDisplay.General
 
              try
              {
-                 // Same object as the input, so the sort order is also applied to the caller's
-                 // view.
-                 DataSet _DsXMLSorted = _DsXML;
                  DataSet _NewDsXML = new DataSet();
 
                  //Sort the Table by date
-                 _DsXMLSorted.Tables[0].DefaultView.Sort = "ItemTime Desc";
+                 _DsXML.Tables[0].DefaultView.Sort = "ItemTime Desc";
                  // ToTable copies the rows in view order, so the loop below sees them sorted
                  // newest first.
-                 _NewDsXML.Tables.Add(_DsXMLSorted.Tables[0].DefaultView.ToTable());
+                 _NewDsXML.Tables.Add(_DsXML.Tables[0].DefaultView.ToTable());
 
                  List<DateTime> NewFeeds = new List<DateTime>();
                  // Counts only broadcast items; items with a user name or a Cycles value do not
