@@ -76,7 +76,7 @@ namespace VideoOS.Mobile.Server
             // The handler only logs; it does not stop the runtime from terminating the process.
             AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(Unhandeled);
             // The installer is given the path of the entry executable, not a service name.
-            string serviceName = System.Reflection.Assembly.GetEntryAssembly().Location;
+            string executablePath = System.Reflection.Assembly.GetEntryAssembly().Location;
 
             switch (mode)
             {
@@ -100,10 +100,10 @@ namespace VideoOS.Mobile.Server
                     }
                     break;
                 case ServiceWorkModes.Install:
-                    SelfInstaller.Install(serviceName);
+                    SelfInstaller.Install(executablePath);
                     break;
                 case ServiceWorkModes.Unistall:
-                    SelfInstaller.Uninstall(serviceName);
+                    SelfInstaller.Uninstall(executablePath);
                     break;
             }
             // Runs after every mode, including after ServiceBase.Run returns when the service
@@ -130,8 +130,7 @@ namespace VideoOS.Mobile.Server
                 enabled = !string.IsNullOrWhiteSpace(debugLog);
                 if (enabled)
                 {
-                    string logFilePath = debugLogParams.FilePath;
-                    Log.LogInit(logFilePath, null);
+                    Log.LogInit(debugLogParams.FilePath, null);
                 }
             }
             catch (Exception)

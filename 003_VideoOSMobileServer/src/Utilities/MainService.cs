@@ -19,7 +19,7 @@ namespace VideoOS.Mobile.Server.Utilities
         private bool _starting;
         private bool ShuttingDown ;
 
-        private T _mainThread;
+        private T _worker;
 
         public bool Running
         {
@@ -57,11 +57,11 @@ namespace VideoOS.Mobile.Server.Utilities
             {
                 if (!debugging)
                 {
-                    using (ServiceController imapSvr = new ServiceController(MainServiceName))
+                    using (ServiceController serviceController = new ServiceController(MainServiceName))
                     {
-                        if (imapSvr.CanStop)
+                        if (serviceController.CanStop)
                         {
-                            imapSvr.Stop();
+                            serviceController.Stop();
                         }
                     }
                 }
@@ -89,8 +89,8 @@ namespace VideoOS.Mobile.Server.Utilities
 
             // A new worker is created on every start. If Start throws, _running stays false and
             // _starting stays true.
-            _mainThread = new T();
-            _mainThread.Start();
+            _worker = new T();
+            _worker.Start();
 
             _starting = false;
 
@@ -108,10 +108,10 @@ namespace VideoOS.Mobile.Server.Utilities
 
             try
             {
-                if (_mainThread != null)
+                if (_worker != null)
                 {
                     // If Stop throws, _running stays true, so a later stop tries again.
-                    _mainThread.Stop();
+                    _worker.Stop();
                 }
                 Log.Info("Server", "Service is stopping");
 
